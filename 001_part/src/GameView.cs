@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no behaviour beyond UIView.
+/// </summary>
+public class GameView : UIView
+{
+    
+}

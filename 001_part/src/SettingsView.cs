@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no behaviour beyond UIView.
+/// </summary>
+public class SettingsView : UIView
+{
+}
