@@ -7,6 +7,16 @@ public class PlayerHighJump : MonoBehaviour
     public float RadiusAllowedInDot = 0.9f;
     
     public float JumpForce;
+
+    private void Awake()
+    {
+        EventBus<DashEventType, DashEventData>.AddListener(DashEventType.Dash, OnDashReceived);
+    }
+
+    private void OnDestroy()
+    {
+        EventBus<DashEventType, DashEventData>.RemoveListener(DashEventType.Dash, OnDashReceived);
+    }
     
     /// <summary>
     /// Only a dash from the opposite side of the shell, within about 25 degrees at the default

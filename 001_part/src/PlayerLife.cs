@@ -14,6 +14,11 @@ public class PlayerLife : MonoBehaviour
     
     public bool Invulnerability { get; private set; }
 
+    private void OnTriggerEnter(Collider other)
+    {
+        OnEnemyEnter(other);
+    }
+
     public void OnEnemyEnter(Collider other)
     {
         if (Invulnerability)

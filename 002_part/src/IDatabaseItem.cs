@@ -1,0 +1,4 @@
+public interface IDatabaseItem<TKey>
+{
+    TKey Key { get; }
+}
