@@ -77,7 +77,7 @@ public class Commands
         Console.WriteLine(Describe(_scene.Player2, "life " + _scene.LifeBar2.fillAmount * 100));
         foreach (var enemy in UnityEngine.Object.FindObjectsOfType<Enemy>())
             Console.WriteLine(Describe(enemy._movement, enemy.Stunned ? "stunned" : ""));
-        Console.WriteLine("  boss HP " + _scene.Boss.HP);
+        Console.WriteLine($"  boss HP {_scene.Boss.HP:0}");
         if (_scene.DamageSpot.activeSelf)
             Console.WriteLine($"  damage spot at {_scene.SphereMaterial.GetFloat("_DamageSpotPos"):0}°");
     }

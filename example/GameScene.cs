@@ -201,7 +201,7 @@ public class GameScene
 
         var highJump = movement.gameObject.AddComponent<PlayerHighJump>();
         highJump.Movement = movement;
-        highJump.JumpForce = 14f;
+        highJump.JumpForce = 10f;
 
         var bubble = movement.gameObject.AddComponent<PlayerBubbleColorPosition>();
         (bubble.spheremovement, bubble.material, bubble.property) = (movement, new Material(name + "Bubble"), "_Position");

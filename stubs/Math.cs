@@ -132,7 +132,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random _random = new System.Random();
+        private static System.Random _random = new System.Random(0);
 
         public static void InitState(int seed) => _random = new System.Random(seed);
 

@@ -47,6 +47,7 @@ namespace UnityEngine
             var copy = CloneTree(root, null, map);
             copy.transform.position = root.transform.position;
             copy.transform.rotation = root.transform.rotation;
+            Engine.Log("spawned " + copy.name);
             foreach (var clone in map.Values.OfType<Component>().ToArray())
                 Remap(clone, map);
             if (!Engine.Loading && copy.activeInHierarchy)

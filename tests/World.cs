@@ -16,6 +16,12 @@ public abstract class World
         Random.InitState(1);
     }
 
+    /// <summary>From the main menu through both pickers (defaults: Jeannie and James) and the intro to the first wave.</summary>
+    protected static readonly string[] ToFirstWave =
+    {
+        "wait 0.1", "click Play", "wait 1", "press W", "press I", "wait 0.5", "press E", "press E", "wait 2.5", "press E", "wait 0.2", "press O",
+    };
+
     /// <summary>Loads the example's scene and returns the start's command runner for it.</summary>
     protected static (GameScene, Commands) Play(params string[] lines)
     {
