@@ -123,6 +123,8 @@ public class MusicController : Singleton<MusicController>
             yield return null;
         }
 
+        // The loop stops before i reaches 1, so the new clip is set to full volume.
+        _source1.volume = 1;
         _source2.Stop();
 
         _fade = null;
