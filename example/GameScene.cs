@@ -315,6 +315,7 @@ public class GameScene
         var part = Add<SphereBossAttack>(name, Boss.transform);
         part.transform.position = SphereMovement.PositionToVector(angle) * (Sphere.Radius + (inside ? -0.5f : 0.5f));
         var hurt = Add<SphereCollider>(name + "Hurt", part.transform);
+        hurt.transform.localPosition = Vector3.zero;
         hurt.radius = 0.8f;
         hurt.gameObject.SetActive(false);
         part.OnPrepare.AddListener(windUp.Set);

@@ -222,7 +222,8 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> Down = new HashSet<KeyCode>();
 
         public static bool anyKey => Held.Count > 0;
-        public static Vector3 mousePosition { get; set; }
+        /// <summary>There is no mouse: it never moves.</summary>
+        public static Vector3 mousePosition => Vector3.zero;
 
         public static bool GetKey(KeyCode key) => Held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => Down.Contains(key);
@@ -241,7 +242,6 @@ namespace UnityEngine
         {
             Held.Clear();
             Down.Clear();
-            mousePosition = Vector3.zero;
         }
     }
 
