@@ -212,7 +212,7 @@ namespace UnityEngine
     public enum KeyCode
     {
         None, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Space, Return, Escape, UpArrow, DownArrow, LeftArrow, RightArrow
+        Space, Escape
     }
 
     /// <summary>The host presses and releases keys; a key is down only in the first frame after its press.</summary>
