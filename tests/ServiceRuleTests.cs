@@ -34,23 +34,30 @@ public class ServiceRuleTests : World
     }
 
     [Fact]
-    public void ForceRefreshRebuildsKeysFromEntriesSkippingRepeats()
+    public void ForceRefreshRebuildsAKeyPerEntryTheLastOfARepeatWinning()
     {
         var keys = new List<int> { 7 };
-        var db = GameScene.Set(GameScene.Set(new Database<int, Item>(), "_entries", new List<Item> { A, B, new Item(1, "again") }), "_keys", keys);
+        var db = GameScene.Set(GameScene.Set(new Database<int, Item>(), "_entries", new List<Item> { A, new Item(1, "again"), B }), "_keys", keys);
         db.ForceRefresh();
-        Assert.Equal(new[] { 1, 2 }, keys);
-        Assert.Equal(new[] { "a", "b" }, Names(db, 1, 2));
+        Assert.Equal(new[] { 1, 1, 2 }, keys);
+        Assert.Equal(new[] { "again", "b" }, Names(db, 1, 2));
     }
 
     [Fact]
-    public void SerializingKeepsTheListsInStepWithItemsAddedAtRuntime()
+    public void SerializingKeepsTheListsInStepWithItemsChangedAtRuntime()
     {
-        var db = GameScene.Deserialized<int, Item>(A, B);
+        var db = GameScene.Deserialized<int, Item>(A, B, new Item(4, "d"));
+        db.Remove(1);
         db.Add(new Item(3, "c"));
+        db[2] = new Item(2, "b2");
         db.OnBeforeSerialize();
         db.OnAfterDeserialize();
-        Assert.Equal(new[] { "a", "b", "c" }, Names(db, 1, 2, 3));
+        Assert.Equal(new[] { "b2", "c", "d" }, Names(db, 2, 3, 4));
+        Assert.False(db.Remove(1)); // the removed item doesn't come back
+        db.Clear();
+        db.OnBeforeSerialize();
+        db.OnAfterDeserialize();
+        Assert.Empty(db);
     }
 
     static AudioClip Clip(string name) => AudioClip.Create(name, 22050, 1, 44100, false); // 0.5 s

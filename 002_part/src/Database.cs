@@ -40,6 +40,7 @@ public class Database<TKey, TValue> : ICollection<KeyValuePair<TKey, TValue>>, I
         if ( _mappedData.ContainsKey( key ) )
         {
             _mappedData.Remove( key );
+            _entries?.RemoveAll( element => EqualityComparer<TKey>.Default.Equals( element.Key, key ) );
             return true;
         }
 
@@ -55,11 +56,11 @@ public class Database<TKey, TValue> : ICollection<KeyValuePair<TKey, TValue>>, I
         _keys.Clear();
         _mappedData = new Dictionary<TKey, TValue>();
 
-        // Keys are rebuilt from the entries in entry order, skipping repeats, so the reload below
+        // Keys are rebuilt from the entries in entry order, one per entry, so the reload below
         // pairs each key with its entry.
         _entries?.Loop( element =>
                         {
-                            if ( !_keys.Contains( element.Key ) ) _keys.Add( element.Key );
+                            _keys.Add( element.Key );
                         } );
 
         OnAfterDeserialize();
@@ -67,17 +68,16 @@ public class Database<TKey, TValue> : ICollection<KeyValuePair<TKey, TValue>>, I
 
     public void OnBeforeSerialize()
     {
-        // Keys are rebuilt from the table first, then from any entries whose key is still missing,
-        // so each key appears once.
+        // Values added at runtime are appended to the entries, then keys are rebuilt from the
+        // entries in entry order, one per entry, so each key stays at its entry's index.
         _keys.Clear();
 
         _mappedData?.Loop( kvp =>
                            {
                                if ( !_entries.Contains( kvp.Value ) ) _entries.Add( kvp.Value );
-                               if ( !_keys.Contains( kvp.Key ) ) _keys.Add( kvp.Key );
                            } );
 
-        _entries?.Loop( element => { if ( !_keys.Contains( element.Key ) ) _keys.Add( element.Key ); } );
+        _entries?.Loop( element => _keys.Add( element.Key ) );
     }
 
     public void OnAfterDeserialize()
@@ -85,13 +85,13 @@ public class Database<TKey, TValue> : ICollection<KeyValuePair<TKey, TValue>>, I
         _mappedData = new Dictionary<TKey, TValue>();
 
         // Keys and entries are paired by list index, so the two lists must stay in the same order;
-        // items beyond the shorter list are left out of the lookup table, and a repeated key makes
-        // Dictionary.Add throw.
+        // items beyond the shorter list are left out of the lookup table, and of a repeated key the
+        // last entry wins, as a value set at runtime is appended after the one it replaced.
         int minimum = Mathf.Min( _entries?.Count ?? 0, _keys?.Count ?? 0 );
 
         for ( int i = 0; i < minimum; i++ )
         {
-            _mappedData.Add( _keys[ i ], _entries[ i ] );
+            _mappedData[ _keys[ i ] ] = _entries[ i ];
         }
     }
 
@@ -120,6 +120,7 @@ public class Database<TKey, TValue> : ICollection<KeyValuePair<TKey, TValue>>, I
     public void Clear()
     {
         _mappedData = new Dictionary<TKey, TValue>();
+        _entries?.Clear();
     }
 
     void ICollection<KeyValuePair<TKey, TValue>>.CopyTo( KeyValuePair<TKey, TValue>[] array, int arrayIndex )
