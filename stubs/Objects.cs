@@ -11,9 +11,13 @@ namespace UnityEngine
 {
     public class Object
     {
+        internal static int lastInstanceId;
         internal bool destroyed;
+        internal int instanceId = --lastInstanceId;
 
         public virtual string name { get; set; }
+
+        public int GetInstanceID() => instanceId;
 
         public static implicit operator bool(Object obj) => !(obj is null) && !obj.destroyed;
 
@@ -164,7 +168,7 @@ namespace UnityEngine
             return default;
         }
 
-        internal virtual void Reset() => destroyed = false;
+        internal virtual void Reset() => (destroyed, instanceId) = (false, --lastInstanceId);
     }
 
     public class Transform : Component

@@ -78,7 +78,7 @@ namespace UnityEngine
         public float volume = 1, pitch = 1, panStereo, spatialBlend, reverbZoneMix = 1, dopplerLevel = 1, spread, minDistance = 1, maxDistance = 500;
         public AudioRolloffMode rolloffMode;
 
-        public bool isPlaying => _playing && (loop || Time.time - _startTime < clip.length);
+        public bool isPlaying => _playing && (loop || (Time.time - _startTime) * pitch < clip.length);
 
         public void Play()
         {

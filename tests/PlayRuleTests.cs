@@ -169,9 +169,15 @@ public class PlayRuleTests : World
         Assert.Equal(1000f, boss.HP);
         Dash(spot - 20, 2);
         Assert.Equal(1000f - (30 + 2 * 10), boss.HP);
+        var kills = 0;
+        boss.OnKilled.AddListener(() => kills++);
+        boss.HP = 50;
+        Dash(spot, 2);
+        Dash(spot, 2);
+        Assert.Equal(1, kills); // a dash after the killing one doesn't kill again
         Until(() => !scene.DamageSpot.activeSelf);
         Dash(spot, 2);
-        Assert.Equal(950f, boss.HP);
+        Assert.Equal(-50f, boss.HP);
     }
 
     [Fact]

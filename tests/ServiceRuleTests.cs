@@ -65,7 +65,7 @@ public class ServiceRuleTests : World
     static bool[] Playing(IEnumerable<AudioSource> sources) => sources.Select(s => s.isPlaying).ToArray();
 
     // A sound player of clip "a" and its pool's sources.
-    static (SoundPlayer, AudioSource[]) Sound(int pool, string whenFull)
+    static (SoundPlayer, AudioSource[]) Sound(int pool, string whenFull, Action<SoundPlayer> set = null)
     {
         SoundPlayer s = null;
         var field = typeof(SoundPlayer).GetField("_playWhenEmptyPoolBehaviour", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -74,6 +74,7 @@ public class ServiceRuleTests : World
             var origin = new GameObject("Sound").AddComponent<AudioSource>();
             s = GameScene.Set(GameScene.Set(origin.gameObject.AddComponent<SoundPlayer>(), "_audioSourcesPoolCount", pool), "_audioSourcePoolOrigin", origin);
             field.SetValue(GameScene.Set(s, "_audioClips", new[] { Clip("a") }), Enum.Parse(field.FieldType, whenFull));
+            set?.Invoke(s);
         });
         return (s, O.FindObjectsOfType<AudioSource>().Where(source => source.name == "AudioPoolElement").ToArray());
     }
@@ -89,6 +90,8 @@ public class ServiceRuleTests : World
         GameScene.Set(sound, "_audioClips", new[] { Clip("b") }).Play();
         Assert.Equal(new[] { "b", "a" }, pool.Select(s => s.clip.name));
         Assert.Equal(new[] { true, true }, Playing(pool));
+        Run(0.4f);
+        Assert.True(pool[0].isPlaying); // the stolen source's old timer doesn't cut "b" short
     }
 
     [Theory]
@@ -116,6 +119,28 @@ public class ServiceRuleTests : World
         Assert.Equal(new[] { false, true }, Playing(pool));
         sound.StopAll();
         Assert.Equal(new[] { false, false }, Playing(pool));
+        Run(0.6f);
+        Assert.Equal(new[] { false, false }, Playing(pool)); // no old timer plays the queued one
+    }
+
+    [Fact]
+    public void InitPitchDiffersPerSourceAndAClipPlaysThroughAtItsPitch()
+    {
+        var (sound, pool) = Sound(2, "Ignore", s => GameScene.Set(GameScene.Set(s, "_pitchRandomizationType", 1), "_pitchRandomization", new Vector2(0.25f, 0.75f))); // Init
+        Assert.NotEqual(pool[0].pitch, pool[1].pitch);
+        sound.Play();
+        Run(0.6f);
+        Assert.True(pool[0].isPlaying); // 0.5 s of clip at a pitch under 0.75
+    }
+
+    [Fact]
+    public void LoopWithClipRandomizationDrawsAClipAgainEachTimeOneEnds()
+    {
+        var (sound, pool) = Sound(1, "Ignore", s => GameScene.Set(GameScene.Set(s, "_loopSounds", true), "_loopWithClipRandomization", true));
+        sound.Play();
+        GameScene.Set(sound, "_audioClips", new[] { Clip("b") });
+        Run(0.6f);
+        Assert.True(pool[0].isPlaying && pool[0].clip.name == "b");
     }
 
     // A music controller playing Dialogue, and its sources.

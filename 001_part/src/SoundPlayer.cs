@@ -13,10 +13,10 @@ public class SoundPlayer : MonoBehaviour
     [SerializeField] [Range(1, 16)] private int _audioSourcesPoolCount = 4;
     [SerializeField] private AudioClip[] _audioClips;
     /// <summary>
-    /// Looping sources never start the PlayingSound coroutine, so Playtime randomization and
-    /// automatic release never happen for them.
+    /// Looping sources start the PlayingSound coroutine only with _loopWithClipRandomization, so
+    /// otherwise Playtime randomization and automatic release never happen for them.
     /// </summary>
-    [SerializeField][Tooltip("Pitch Randomization Type in Runtime will not be enabled in loops")] private bool _loopSounds;
+    [SerializeField][Tooltip("Pitch Randomization Type in Runtime will not be enabled in loops without clip randomization")] private bool _loopSounds;
     
     [Header("Pool")]
     [SerializeField] private AudioSource _audioSourcePoolOrigin;
@@ -30,8 +30,8 @@ public class SoundPlayer : MonoBehaviour
     [SerializeField] [ShowIf("_loopSounds")] private bool _loopWithClipRandomization;
     
     /// <summary>
-    /// An element stays IsPlaying until Stop runs, either from PlayingSound after the clip length
-    /// or from an external call.
+    /// An element stays IsPlaying until Stop runs, either from PlayingSound once the clip has
+    /// played through at its pitch or from an external call.
     /// </summary>
     private AudioSourcePoolElement[] _audioSources;
     /// <summary>
@@ -46,6 +46,7 @@ public class SoundPlayer : MonoBehaviour
         public AudioSource AudioSource;
         public bool IsPlaying;
         public float PlayTime;
+        public Coroutine PlayingRoutine;
     }
 
     private enum AudioRandomizationType
@@ -146,9 +147,10 @@ public class SoundPlayer : MonoBehaviour
                     _queuedPlayCount++;
                     return null;
                 case EmptyPoolBehaviour.ForcePlay:
-                    // Steals the source started earliest. Its old PlayingSound coroutine keeps
-                    // running and may call Stop on this element before the new clip ends.
+                    // Steals the source started earliest, stopping it and its old PlayingSound
+                    // coroutine first.
                     element = _audioSources.OrderBy(source => source.PlayTime).First();
+                    Stop(element, true);
                     break;
             }
         }
@@ -168,8 +170,8 @@ public class SoundPlayer : MonoBehaviour
         
         element.AudioSource.Play();
         
-        if (!_loopSounds)
-            StartCoroutine(PlayingSound(element, clip.length));
+        if (!_loopSounds || _loopWithClipRandomization)
+            element.PlayingRoutine = StartCoroutine(PlayingSound(element, clip.length));
 
         return element;
     }
@@ -180,6 +182,10 @@ public class SoundPlayer : MonoBehaviour
         element.PlayTime = 0f;
         element.AudioSource.transform.localPosition = Vector3.zero;
         element.AudioSource.Stop();
+        
+        // An external stop also ends the element's PlayingSound, so it can't stop a later clip.
+        if (calledExternally && element.PlayingRoutine != null)
+            StopCoroutine(element.PlayingRoutine);
         
         // Only a natural finish pulls from the queue or restarts a looping randomized clip.
         if (!calledExternally)
@@ -201,7 +207,7 @@ public class SoundPlayer : MonoBehaviour
 
         if (randomizePitch || randomizeVolume)
         {
-            for (float i = 0; i < length; i += Time.deltaTime)
+            for (float i = 0; i < length; i += Time.deltaTime * element.AudioSource.pitch)
             {
                 if (randomizePitch)
                     RandomizePitch(element.AudioSource);
@@ -213,7 +219,7 @@ public class SoundPlayer : MonoBehaviour
         }
         else
         {
-            yield return new WaitForSeconds(length);
+            yield return new WaitForSeconds(length / element.AudioSource.pitch);
         }
         
         Stop(element);
@@ -221,15 +227,15 @@ public class SoundPlayer : MonoBehaviour
 
     private void RandomizePitch(AudioSource source)
     {
-        // PerlinNoise of Time.time varies smoothly between calls and ignores the source, so
-        // sources randomized in the same frame get the same pitch. For example, with range (0.8,
-        // 1.2) and noise 0.5, the pitch is 1.0.
-        source.pitch = Mathf.PerlinNoise(Time.time, 0) * (_pitchRandomization.y - _pitchRandomization.x) + _pitchRandomization.x;
+        // PerlinNoise of Time.time varies smoothly between calls; each source reads its own row,
+        // half a step off the grid whose points all give the same noise, so sources randomized in
+        // the same frame differ. For example, with range (0.8, 1.2) and noise 0.5, the pitch is 1.0.
+        source.pitch = Mathf.PerlinNoise(Time.time, source.GetInstanceID() + 0.5f) * (_pitchRandomization.y - _pitchRandomization.x) + _pitchRandomization.x;
     }
     
     private void RandomizeVolume(AudioSource source)
     {
-        source.volume = Mathf.PerlinNoise(Time.time, 0) * (_volumeRandomization.y - _volumeRandomization.x) + _volumeRandomization.x;
+        source.volume = Mathf.PerlinNoise(Time.time, source.GetInstanceID() + 0.5f) * (_volumeRandomization.y - _volumeRandomization.x) + _volumeRandomization.x;
     }
     
     

@@ -178,7 +178,8 @@ public class SphereBoss : MonoBehaviour
 			CurrentDifficulty = Difficulty.Hard;
 			CurrentAttacks = BossAttacks.Where(a => a.Difficulty == Difficulty.Hard).OrderBy(_ => UnityEngine.Random.Range(0, 100)).ToArray();
 		}
-		if (HP <= 0)
+		// Only the first hit to reach zero kills; later dashes in the same window find it inactive.
+		if (HP <= 0 && _activated)
 		{
 			Die();
 		}
