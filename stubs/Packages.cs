@@ -16,12 +16,10 @@ namespace Cinemachine
         public LensSettings m_Lens;
     }
 
-    /// <summary>Keeps the last impulse it was given; there is no camera to shake.</summary>
+    /// <summary>There is no camera to shake.</summary>
     public class CinemachineImpulseSource : MonoBehaviour
     {
-        public Vector3 LastVelocity { get; private set; }
-
-        public void GenerateImpulseWithVelocity(Vector3 velocity) => LastVelocity = velocity;
+        public void GenerateImpulseWithVelocity(Vector3 velocity) { }
     }
 }
 

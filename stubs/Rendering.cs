@@ -6,11 +6,7 @@ namespace UnityEngine
 {
     public class Animator : Behaviour
     {
-        private readonly Dictionary<string, bool> _bools = new Dictionary<string, bool>();
-
-        public void SetBool(string name, bool value) => _bools[name] = value;
-
-        public bool GetBool(string name) => _bools.TryGetValue(name, out var value) && value;
+        public void SetBool(string name, bool value) { }
 
         public void SetTrigger(string name) => Engine.Log(this.name + " animates " + name);
     }
