@@ -27,8 +27,8 @@ public class ChoiceController : MonoBehaviour
 
     public float dot = 0.9f;
 
-    private Vector3 O1V = new Vector3(-1, 0, 0);
-    private Vector3 O2V = new Vector3(1, 0, 0);
+    private Vector3 O1V = Vector3.left;
+    private Vector3 O2V = Vector3.right;
 
     public void Open(string c1, string c2)
     {

@@ -37,8 +37,7 @@ public class DashEventBusListener : MonoBehaviour
             
         // Position vectors are unit directions, so a dot of 0.9 allows roughly 25 degrees of
         // separation.
-        float d = Vector3.Dot(pos1, pos2);
-        if (d < RadiusAllowedInDot)
+        if (Vector3.Dot(pos1, pos2) < RadiusAllowedInDot)
         {
             return;
         }

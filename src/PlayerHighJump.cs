@@ -32,8 +32,7 @@ public class PlayerHighJump : MonoBehaviour
         var pos1 = SphereMovement.PositionToVector(Movement.Position);
         var pos2 = SphereMovement.PositionToVector(data.Position);
                     
-        float d = Vector3.Dot(pos1, pos2);
-        if (d < RadiusAllowedInDot)
+        if (Vector3.Dot(pos1, pos2) < RadiusAllowedInDot)
         {
             return;
         }

@@ -166,7 +166,7 @@ public class SoundPlayer : MonoBehaviour
         if (_pitchRandomizationType == AudioRandomizationType.AudioPlay)
             RandomizePitch(element.AudioSource);
         if (_volumeRandomizationType == AudioRandomizationType.AudioPlay)
-            RandomizeVolume(element.AudioSource);;
+            RandomizeVolume(element.AudioSource);
         
         element.AudioSource.Play();
         

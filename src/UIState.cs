@@ -15,13 +15,13 @@ public abstract class UIState : State<UIStateType>
         _view.Show();
         // Subscribed on enter and removed on exit, so only the active view's requests reach the
         // state machine.
-        _view.StateChanged += base.ChangeState;
+        _view.StateChanged += ChangeState;
     }
 
     public override void OnExit()
     {
         base.OnExit();
         _view.Hide();
-        _view.StateChanged -= base.ChangeState;
+        _view.StateChanged -= ChangeState;
     }
 }
