@@ -7,11 +7,11 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>One test per job of DESIGN.md, each played through the example's scene with the keys a player presses.</summary>
+/// <summary>One test per job of the game, each played through the example's scene with the keys a player presses.</summary>
 public class JobTests : World
 {
     [Fact]
-    public void J1_Menus_SettingsAndBack_IdleSplashPulses_AnyKeyIntoGameWhichStays()
+    public void Menus_SettingsAndBack_IdleSplashPulses_AnyKeyIntoGameWhichStays()
     {
         var (s, c) = Play("wait 0.1", "click Settings", "wait 0.6");
         Assert.True(s.Settings.Canvas.enabled && !s.MainMenu.Canvas.enabled);
@@ -33,7 +33,7 @@ public class JobTests : World
     }
 
     [Fact]
-    public void J2_CharacterSelection_CycleSkipsOthersPick_BothConfirmStartsWithThoseCharacters()
+    public void CharacterSelection_CycleSkipsOthersPick_BothConfirmStartsWithThoseCharacters()
     {
         var (s, c) = Play("wait 0.1", "click Play", "wait 1");
         var shown = new List<CharacterType>();
@@ -54,7 +54,7 @@ public class JobTests : World
     }
 
     [Fact]
-    public void J3_Moving_RunJumpDash_SwapOnlyOnceAllowed_HintHidesWhenBothSwapped()
+    public void Moving_RunJumpDash_SwapOnlyOnceAllowed_HintHidesWhenBothSwapped()
     {
         var (s, c) = Play(ToFirstWave);
         c.Run("hold A 0.5");
@@ -74,7 +74,7 @@ public class JobTests : World
     }
 
     [Fact]
-    public void J4_DashReactions_KillSameSide_StunOtherSide_LaunchOtherSidePlayer()
+    public void DashReactions_KillSameSide_StunOtherSide_LaunchOtherSidePlayer()
     {
         var (s, c) = Play(ToFirstWave);
         Run(c, "wait 1.5");
@@ -93,7 +93,7 @@ public class JobTests : World
     }
 
     [Fact]
-    public void J5_EnemiesAndLife_TouchCostsDamage_StunnedHarmless_NoLifeIsGameOver()
+    public void EnemiesAndLife_TouchCostsDamage_StunnedHarmless_NoLifeIsGameOver()
     {
         var (s, c) = Play(ToFirstWave);
         c.Run("wait 3"); // the first enemy walks into Player1
@@ -112,7 +112,7 @@ public class JobTests : World
     }
 
     [Fact]
-    public void J6_WavesAndStory_ClearedWaveCutscenesRiddleChoice_RepairsAndStartsWave2()
+    public void WavesAndStory_ClearedWaveCutscenesRiddleChoice_RepairsAndStartsWave2()
     {
         var (s, c) = Play(ToFirstWave);
         c.Run("wait 3"); // the first enemy hurts Player1, who kills it as it passes
@@ -138,7 +138,7 @@ public class JobTests : World
     }
 
     [Fact]
-    public void J7_Boss_PartsHurt_DashAtSpotHurtsMoreFromHigher_DeathPlaysOutro()
+    public void Boss_PartsHurt_DashAtSpotHurtsMoreFromHigher_DeathPlaysOutro()
     {
         var (s, c) = Play(ToFirstWave);
         s.Waves.StartBoss();
@@ -172,7 +172,7 @@ public class JobTests : World
     }
 
     [Fact]
-    public void J8_Camera_FocusPlayer1EasesZoomAndFollows_CenterTargetClampedMidpoint()
+    public void Camera_FocusPlayer1EasesZoomAndFollows_CenterTargetClampedMidpoint()
     {
         var (s, c) = Play(ToFirstWave.Take(8).Append("wait 2.1").ToArray()); // intro said; Player1's cutscene begins
         Assert.InRange(s.VirtualCamera.m_Lens.OrthographicSize, 4.1f, 6.8f);
@@ -189,7 +189,7 @@ public class JobTests : World
     }
 
     [Fact]
-    public void J9_Music_DialogueAtStart_FightInWave_BossAtBoss()
+    public void Music_DialogueAtStart_FightInWave_BossAtBoss()
     {
         var (s, c) = Play("wait 0.1");
         var music = s.Music.GetComponent<AudioSource>();
@@ -201,7 +201,7 @@ public class JobTests : World
     }
 
     [Fact]
-    public void J10_SoundEffects_JumpPlaysJumpClip()
+    public void SoundEffects_JumpPlaysJumpClip()
     {
         var (s, c) = Play(ToFirstWave);
         var printed = Printed(() => c.Run("press W"));
@@ -213,7 +213,7 @@ public class JobTests : World
     }
 
     [Fact]
-    public void J11_Effects_DimmerFades_SphereFadesIn_SkyboxTurns_BubbleTakesPosition()
+    public void Effects_DimmerFades_SphereFadesIn_SkyboxTurns_BubbleTakesPosition()
     {
         var (s, c) = Play("wait 0.1");
         Assert.Equal(1f, s.Dim.color.a);
